@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Hit-tests the cursor and other roots against this root's line, and handles its hover colouring.
 /// </summary>
-public class RootSelector : MonoBehaviour
+public partial class RootSelector : MonoBehaviour
 {
     public LineRenderer lineRenderer;
     public RootControl rootControl;
@@ -33,9 +33,10 @@ public class RootSelector : MonoBehaviour
 
     public void SetRootColors(bool hovered)
     {
-        // Recorded before the override checks, so hover state stays current even when colouring is
-        // suppressed.
+        // Recorded and the state colour applied before the override checks, so both stay current
+        // even when the hover colouring is suppressed.
         rootControl.mouseHover = hovered;
+        SetRootStateColors(hovered);
 
         if (overrideHighlight)
         {

@@ -3,14 +3,11 @@ using UnityEngine;
 /// <summary>
 /// Colours a root's line by its state, darker or brighter while hovered.
 /// </summary>
-public class RootSelector : MonoBehaviour
+public partial class RootSelector : MonoBehaviour
 {
     [SerializeField] private bool isHovered;
 
-    public bool overrideHighlight;
-
     [SerializeField] private RootControl rootControlScript;
-    [SerializeField] private LineRenderer lineRenderer;
     public float VarietyOfSpookColors = 60f;
 
     public Material highlightRoot;
@@ -21,7 +18,7 @@ public class RootSelector : MonoBehaviour
         Debug.Log("Another root hovered");
         SetRootColors(true);
 
-        if (rootControlScript.rootState == RootState.ACTIVE)
+        if (rootControl.rootState == RootState.ACTIVE)
         {
             // Must follow SetRootColors, which assigns normalRoot; otherwise the highlight
             // material would be replaced.
@@ -37,7 +34,7 @@ public class RootSelector : MonoBehaviour
         Debug.Log("Another root not hovered");
         SetRootColors(false);
 
-        if (rootControlScript.rootState == RootState.ACTIVE)
+        if (rootControl.rootState == RootState.ACTIVE)
         {
             lineRenderer.material = normalRoot;
             overrideHighlight = false;
@@ -49,11 +46,11 @@ public class RootSelector : MonoBehaviour
     /// <summary>
     /// Maps ACTIVE, DORMANT and DED to codes 1 to 3. An unknown state keeps 0, which is drawn blue.
     /// </summary>
-    public void SetRootColors(bool mouseHover)
+    public void SetRootStateColors(bool mouseHover)
     {
         int color = 0;
 
-        switch (rootControlScript.rootState)
+        switch (rootControl.rootState)
         {
             case RootState.ACTIVE:
                 color = 1;
@@ -86,7 +83,7 @@ public class RootSelector : MonoBehaviour
         switch (spookColor)
         {
             case 0:
-                Debug.Log("This Root State is not configured: " + rootControlScript.rootState + " | " + mouseHover);
+                Debug.Log("This Root State is not configured: " + rootControl.rootState + " | " + mouseHover);
                 changeColor = new Color(0f, 0f, 1f, 1f);
                 break;
 
