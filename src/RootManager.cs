@@ -162,6 +162,9 @@ public class RootManager : MonoBehaviour
     {
         var rootSelector = rootControl.gameObject.GetComponent<RootSelector>();
         roots.Remove(rootSelector);
+        // Hover is only tracked for listed roots; left set, any later right-click would cut this root
+        // and all below it.
+        rootControl.mouseHover = false;
     }
 
     /// <summary>

@@ -137,9 +137,8 @@ public partial class RootSelector : MonoBehaviour
 
     public void SetMaterialColor(Color changeColor)
     {
-        // tempMat is normalRoot itself, not a copy, so this colour stays on normalRoot and on
-        // every line given it.
-        Material tempMat = normalRoot;
+        // A copy of normalRoot, so the colour stays on this root's line alone.
+        Material tempMat = new Material(normalRoot);
         tempMat.SetColor("_Color", changeColor);
         GetComponent<LineRenderer>().material = tempMat;
     }
