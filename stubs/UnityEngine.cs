@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -174,7 +175,7 @@ namespace UnityEngine
             {
                 for (var type = from.GetType(); type != typeof(Component); type = type.BaseType)
                 {
-                    foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
                         {
