@@ -234,8 +234,7 @@ public class RootControl : MonoBehaviour
 			return null;
 		}
 
-		var cutSoundInstance = FMODUnity.RuntimeManager.CreateInstance(splitSound);
-		cutSoundInstance.start();
+		FMODUnity.RuntimeManager.CreateInstance(splitSound).start();
 
 		rootSelector.SetRootColors(mouseHover);
 		RootTargeter.overrideHighlight = true;

@@ -36,8 +36,7 @@ public class RootManager : MonoBehaviour
     {
         get
         {
-            var score = (int) (deepestRoot * scoreMutiplier);
-            return score;
+            return (int) (deepestRoot * scoreMutiplier);
         }
     }
 
