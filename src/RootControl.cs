@@ -164,22 +164,22 @@ public class RootControl : MonoBehaviour
 		if (wigglin)
 		{
 			// Turn size falls in [min, max) degrees, e.g. 3 to 10 with the defaults.
-			double wID = (GameManager.gameDaddy.rand.NextDouble() * (maxWiggleDegrees - minWiggleDegrees)) + minWiggleDegrees;
-			double wCorrecter = 1;
+			double wiggleDegrees = (GameManager.gameDaddy.rand.NextDouble() * (maxWiggleDegrees - minWiggleDegrees)) + minWiggleDegrees;
+			double wiggleSign = 1;
 
 			// The first wiggle after spawning turns positive unless left is set; later ones pick a
 			// side at random.
 			if (firstWiggle) {
 				firstWiggle = false;
 				if (left) {
-					wCorrecter *= -1;
+					wiggleSign *= -1;
 				}
 			} else if (GameManager.gameDaddy.rand.NextDouble() < .5)
             {
-				wCorrecter *= -1;
+				wiggleSign *= -1;
 			}
 
-			gameObject.transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z + (float)(wID * wCorrecter)); ;
+			gameObject.transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z + (float)(wiggleDegrees * wiggleSign));
 			// Freezes the bend here, and the tip keeps moving on the new last point.
 			renderPoints.Add(gameObject.transform.position);
 			timeTillNextWiggle = minTimeBetweenWiggle;
