@@ -77,7 +77,6 @@ public class RootControl : MonoBehaviour
 		timeTillNextSplit = timeBetweenSplits;
 		wigglin = false;
 		rootSelector = GetComponent<RootSelector>();
-		firstWiggle = false;
 	}
 
 	private void setCanSplit()
@@ -167,8 +166,8 @@ public class RootControl : MonoBehaviour
 			double wiggleDegrees = (GameManager.gameDaddy.rand.NextDouble() * (maxWiggleDegrees - minWiggleDegrees)) + minWiggleDegrees;
 			double wiggleSign = 1;
 
-			// The first wiggle after spawning turns positive unless left is set; later ones pick a
-			// side at random.
+			// The first wiggle of a split's child turns positive unless left is set; later ones pick
+			// a side at random.
 			if (firstWiggle) {
 				firstWiggle = false;
 				if (left) {
@@ -280,7 +279,7 @@ public class RootControl : MonoBehaviour
 
 			if (i == 0)
 			{
-				left = true;
+				newRoot.GetComponent<RootControl>().left = true;
 			}
 
 			RootControl newRootControl = newRoot.GetComponent<RootControl>();

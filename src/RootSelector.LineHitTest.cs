@@ -8,8 +8,8 @@ public partial class RootSelector : MonoBehaviour
     public LineRenderer lineRenderer;
     public RootControl rootControl;
     
-    Color yeller = new Color(255,227,0);
-    Color brn = new Color(94,65,44);
+    Color yeller = new Color(255f/255f, 227f/255f, 0f);
+    Color brn = new Color(94f/255f, 65f/255f, 44f/255f);
 
     public float hoverTolerance = -0.15f;
 
@@ -132,7 +132,7 @@ public partial class RootSelector : MonoBehaviour
         var distance = CalculateLineDistance(position1, position2) - (CalculateLineDistance(position1 , point) + CalculateLineDistance(position2, point));
         // Must run before the comparison, which reads the tolerance set here.
         setHoverToleranceAtPosition(point);
-        return 0 > distance && distance > hoverTolerance;
+        return 0 >= distance && distance > hoverTolerance;
     }
 
     /// <summary>

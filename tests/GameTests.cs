@@ -91,7 +91,10 @@ public class GameTests
         Assert.NotSame(root.RootTargeter.HighlightSprite, root.RootTargeter.spriteRenderer.sprite);
         Run("wait 30");
         Assert.Same(root.RootTargeter.HighlightSprite, root.RootTargeter.spriteRenderer.sprite);
-        Assert.Equal(new Color(255, 227, 0), root.lineRenderer.startColor);
+        Assert.Equal(new Color(1f, 227f / 255f, 0f), root.lineRenderer.startColor);
+        Engine.MoveMouse(900, 100);
+        Run("wait 1");
+        Assert.Equal(new Color(94f / 255f, 65f / 255f, 44f / 255f), root.lineRenderer.startColor);
     }
 
     [Fact]
