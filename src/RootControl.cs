@@ -277,12 +277,13 @@ public class RootControl : MonoBehaviour
 			// The heading is set here from Euler angles.
 			newRoot.transform.eulerAngles = rot;
 
+			RootControl newRootControl = newRoot.GetComponent<RootControl>();
+
 			if (i == 0)
 			{
-				newRoot.GetComponent<RootControl>().left = true;
+				newRootControl.left = true;
 			}
 
-			RootControl newRootControl = newRoot.GetComponent<RootControl>();
 			newRootControl.parent = this;
 			newRootControl.firstWiggle = true;
 			// Children copy this root's current speed, not the prefab's.
